@@ -209,6 +209,7 @@ public class GeneralManager : MonoBehaviour
         playerGameObject.GetComponent<Player>().ReiniciarPlayer();
         readyMenu.SetActive(true);
         goMenu.SetActive(false);
+        gameOverMenu.SetActive(false);
         delayOverRealizado = false;
         adGameObject.GetComponent<AdScript>().QuitarAnuncio();
     }

@@ -72,11 +72,11 @@ public class Player : MonoBehaviour {
     }
 
     /// <summary>
-    /// Points the camera back to zero pitch and yaw.
+    /// Points the camera back to zero pitch and yaw, and zeroes the angles that the next drag turns from.
     /// </summary>
     public void ReiniciarPlayer() {
-        yaw = 0.0f;
-        pitch = 0.0f;
+        xAngle = 0.0f;
+        yAngle = 0.0f;
         fpsCam.transform.eulerAngles = new Vector3(pitch,yaw,0f);
     }
 
