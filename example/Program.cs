@@ -79,7 +79,7 @@ public static class Program
         return (MathF.Atan2(d.x, d.z) * 180 / MathF.PI, -MathF.Atan2(d.y, MathF.Sqrt(d.x * d.x + d.z * d.z)) * 180 / MathF.PI);
     }
 
-    static float Signed(float angle) => angle > 180 ? angle - 360 : angle;
+    public static float Signed(float angle) => angle > 180 ? angle - 360 : angle;
 
     static void PrintScreen()
     {

@@ -61,7 +61,7 @@ public class GameTests
     {
         var (yaw, pitch) = Program.Bearing(point);
         var now = Camera.eulerAngles;
-        float dx = (yaw - now.y) * 1920 / 270, dy = (now.x - pitch) * 1080 / 135;
+        float dx = (yaw - Program.Signed(now.y)) * 1920 / 270, dy = (Program.Signed(now.x) - pitch) * 1080 / 135;
         Run(FormattableString.Invariant($"drag 480 540 {480 + dx} {540 + dy}"));
     }
 
