@@ -42,4 +42,9 @@ public class AdScript : MonoBehaviour
 	{
 		bannerView.Hide();
 	}
+	// The banner is made again each time the scene loads, so the old one is released here.
+	void OnDestroy()
+	{
+		bannerView.Destroy();
+	}
 }

@@ -55,26 +55,26 @@ public class TargetCollider : MonoBehaviour
     }
 
     void Die() {
-        // dying stops the Die trigger and the delayed destroy from running twice, for example when
-        // a hit and the timeout happen together.
+        // dying stops the Die trigger, the delayed destroy and the reward from running twice, for
+        // example when a dying target is hit, or a hit and the timeout happen together.
         if(!dying) {
             dying = true;
             anim.SetTrigger("Die");
             // The 1 s delay lets the death animation play before removal.
             Destroy(target,1.0f);
-        }
-        switch(targetType) {
-            case 0:
-                generalManager.modifyScore(100);
-                break;
-            case 1:
-                generalManager.modifycountdownTime(2f);
-                break;
-            case 2:
-                gun.SiguienteEstado();
-                break;
-            default:
-                break;
+            switch(targetType) {
+                case 0:
+                    generalManager.modifyScore(100);
+                    break;
+                case 1:
+                    generalManager.modifycountdownTime(2f);
+                    break;
+                case 2:
+                    gun.SiguienteEstado();
+                    break;
+                default:
+                    break;
+            }
         }
     }
     void Destroy() {

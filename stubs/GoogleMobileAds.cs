@@ -1,5 +1,5 @@
 // Stand-in for the mobile ads SDK (GoogleMobileAds.Api): no ad is fetched. Setting up, loading,
-// showing and hiding the banner are printed as lines.
+// showing, hiding and destroying the banner are printed as lines.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -34,5 +34,6 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request) => Console.WriteLine("[banner] loaded");
         public void Show() => Console.WriteLine("[banner] shown");
         public void Hide() => Console.WriteLine("[banner] hidden");
+        public void Destroy() => Console.WriteLine("[banner] destroyed");
     }
 }

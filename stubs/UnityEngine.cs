@@ -372,12 +372,14 @@ namespace UnityEngine.SceneManagement
             pending = sceneName;
         }
 
-        // At the end of the frame the scene's objects are replaced by the named scene's.
+        // At the end of the frame the scene's started scripts get OnDestroy, and its objects are
+        // replaced by the named scene's.
         internal static void LoadPending()
         {
             if (pending == null) return;
             activeScene = pending;
             pending = null;
+            foreach (var b in Engine.behaviours.Where(b => b.started)) b.Call("OnDestroy");
             Engine.scene.Clear();
             Engine.behaviours.Clear();
             Engine.timed.Clear();

@@ -172,6 +172,10 @@ public class GameTests
         Assert.Equal(1, Count("[animation] hand2: Entrada"));
         Assert.Equal(2, HandsShown);
         Assert.Equal(2, Gun.fireRate);
+        // A second hit in its last second gives no second hand.
+        Run("wait 0.6", "tap 1500 540");
+        Assert.Equal(2, Count("[sound] audioManager"));
+        Assert.Equal(2, HandsShown);
         Run("wait 1.1", "tap 1500 540");
         Assert.Equal(1, Count("[animation] hand2: Disparo"));
     }
