@@ -7,7 +7,7 @@ public class AudioManager : MonoBehaviour
     void Start()
     {
         // The AudioSource must sit on this same GameObject, or PlayShot fails.
-        shot     = gameObject.GetComponent<AudioSource>() as AudioSource;
+        shot     = gameObject.GetComponent<AudioSource>();
     }
 
     // Update is called once per frame

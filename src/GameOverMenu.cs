@@ -11,8 +11,8 @@ public class GameOverMenu : MonoBehaviour
     void Start()
     {
         // Both tagged objects must exist at Start, or the button handlers below fail.
-        generalManager = GameObject.FindWithTag("GeneralManager").GetComponent<GeneralManager>() as GeneralManager;
-        adGameObject = GameObject.FindWithTag("AdGameObject") as GameObject;
+        generalManager = GameObject.FindWithTag("GeneralManager").GetComponent<GeneralManager>();
+        adGameObject = GameObject.FindWithTag("AdGameObject");
     }
     
     public void TrayAgain()
