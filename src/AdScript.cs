@@ -20,7 +20,7 @@ public class AdScript : MonoBehaviour
 
 	private void RequestBanner()
 	{
-		string adUnitId = "ca-app-pub-0000000000000000/0000000000";;
+		string adUnitId = "ca-app-pub-0000000000000000/0000000000";
 
 		// Create a 320x50 banner at the bottom of the screen.
 		this.bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Bottom);

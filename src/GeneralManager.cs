@@ -121,8 +121,7 @@ public class GeneralManager : MonoBehaviour
     void calculateBounds ()
     {
           Vector3[] vertices = gameObject.GetComponent<MeshFilter> ().mesh.vertices;
-          Vector3 temp_vertex = vertices[0];
-          Vector3 temp_vertex_world = transform.TransformPoint(temp_vertex);
+          Vector3 temp_vertex_world = transform.TransformPoint(vertices[0]);
           minX = temp_vertex_world.x;
           maxX = temp_vertex_world.x;
           minY = temp_vertex_world.y;
@@ -132,8 +131,7 @@ public class GeneralManager : MonoBehaviour
 
           for(int i = 1 ; i < vertices.Length ; i++)
           {
-            temp_vertex = vertices[i];
-            temp_vertex_world = transform.TransformPoint(temp_vertex);
+            temp_vertex_world = transform.TransformPoint(vertices[i]);
               if(temp_vertex_world.x < minX)
                 {
                   minX = temp_vertex_world.x;

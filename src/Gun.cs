@@ -74,8 +74,7 @@ public class Gun : MonoBehaviour {
         {
             if (Input.touchCount > 0)
             {
-                var touch = Input.touches;
-                foreach(Touch t in touch){
+                foreach(Touch t in Input.touches){
                    // This is the complement of Player's < test, so each touch either fires or
                    // turns the view, never both.
                    if (t.position.x >= panelAnchura/2){

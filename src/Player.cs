@@ -40,8 +40,7 @@ public class Player : MonoBehaviour {
     void Update() {
         if (!generalManager.getCountownOver()){
             if (Input.touchCount > 0) {
-                var touch = Input.touches;
-                foreach(Touch t in touch){
+                foreach(Touch t in Input.touches){
                    // This is the complement of Gun's >= test on the same panel width.
                    if (t.position.x < panelAnchura/2){
                         if (t.phase == TouchPhase.Began){
