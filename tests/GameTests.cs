@@ -10,7 +10,7 @@ using Xunit;
 // The tests share the engine's static state.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>The jobs, played through the scenes as example/ builds them, and the rules they rest on.</summary>
+/// <summary>What the game does, played through the scenes as example/ builds them, and the rules they rest on.</summary>
 public class GameTests
 {
     readonly StringWriter output = new StringWriter();
@@ -61,7 +61,7 @@ public class GameTests
     {
         var (yaw, pitch) = Program.Bearing(point);
         var now = Camera.eulerAngles;
-        float dx = (yaw - Program.Signed(now.y)) * 1920 / 270, dy = (Program.Signed(now.x) - pitch) * 1080 / 135;
+        float dx = (yaw - Program.Signed(now.y)) * Screen.width / 270, dy = (Program.Signed(now.x) - pitch) * Screen.height / 135;
         Run(FormattableString.Invariant($"drag 480 540 {480 + dx} {540 + dy}"));
     }
 
